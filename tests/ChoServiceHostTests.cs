@@ -56,8 +56,7 @@ namespace Tests
             Assert.Equal(0, host.Run("mono-service", String.Format("-l:{0} -n:ChoServiceHost ChoServiceHost.exe", host.FilePath("service.lock")), null, out output));
             host.WaitFor("ServiceLog.log", "SampleService started.");
 
-            host.Run("kill", File.ReadAllText(host.FilePath("service.lock")).Trim(), null, out output);
-            host.WaitFor("ServiceLog.log", "SampleService stopped.");
+            host.StopService("service.lock");
         }
 
         [Fact]

@@ -53,16 +53,29 @@ namespace Tests
         }
 
         /// <summary>
-        /// Waits until the file holds the text, and returns the file's text.
+        /// Waits until the file holds the text, and returns the file's text. The action, where one
+        /// is given, is done again each second.
         /// </summary>
-        public string WaitFor(string name, string text)
+        public string WaitFor(string name, string text, Action action = null)
         {
             for (int i = 0; i < 300; i++, Thread.Sleep(100))
             {
+                if (action != null && i % 10 == 0)
+                    action();
                 if (File.Exists(FilePath(name)) && File.ReadAllText(FilePath(name)).Contains(text))
                     return File.ReadAllText(FilePath(name));
             }
             throw new TimeoutException(String.Format("{0} does not hold '{1}'.", name, text));
+        }
+
+        /// <summary>
+        /// Ends the service that mono-service runs by the pid in its lock file. mono-service misses
+        /// a kill that comes right after OnStart, so the kill is sent again until the sample stops.
+        /// </summary>
+        public void StopService(string lockFile)
+        {
+            string output;
+            WaitFor("ServiceLog.log", "SampleService stopped.", () => Run("kill", File.ReadAllText(FilePath(lockFile)).Trim(), null, out output));
         }
     }
 }
