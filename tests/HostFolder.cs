@@ -8,17 +8,20 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// A new folder laid out like the sample's output folder, where commands run as a user runs them.
+    /// A new folder laid out like a build output folder, where commands run as a user runs them.
     /// </summary>
     internal class HostFolder
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         public readonly Dictionary<string, string> Environment = new Dictionary<string, string>();
 
-        public HostFolder()
+        /// <summary>
+        /// Copies the named build outputs into the folder; by default those of the sample's output.
+        /// </summary>
+        public HostFolder(params string[] files)
         {
             Directory.CreateDirectory(Dir);
-            foreach (string file in new[] { "ChoServiceHost.exe", "ChoServiceHost.exe.config", "Cinchoo.Core.dll", "SampleService.dll" })
+            foreach (string file in files.Length > 0 ? files : new[] { "ChoServiceHost.exe", "ChoServiceHost.exe.config", "Cinchoo.Core.dll", "SampleService.dll" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), FilePath(file));
         }
 
