@@ -56,17 +56,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// Waits until the file holds the text, and returns the file's text. The action, where one
+        /// Waits until the file holds the text. The action, where one
         /// is given, is done again each second.
         /// </summary>
-        public string WaitFor(string name, string text, Action action = null)
+        public void WaitFor(string name, string text, Action action = null)
         {
             for (int i = 0; i < 300; i++, Thread.Sleep(100))
             {
                 if (action != null && i % 10 == 0)
                     action();
                 if (File.Exists(FilePath(name)) && File.ReadAllText(FilePath(name)).Contains(text))
-                    return File.ReadAllText(FilePath(name));
+                    return;
             }
             throw new TimeoutException(String.Format("{0} does not hold '{1}'.", name, text));
         }
