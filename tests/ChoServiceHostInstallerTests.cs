@@ -70,8 +70,9 @@ namespace Tests
             string shipped = File.ReadAllText(config);
             File.WriteAllText(config, shipped.Replace("exitCode=\"0\"", "exitCode=\"5\""));
             string output;
-            // No net is on this PATH, so running it would fail the host.
-            Assert.Equal(0, host.Run("mono", "ChoServiceHost.exe -i", null, out output));
+            // No net is on this PATH, so running it would fail the host. It is run from another folder.
+            Assert.Equal(0, host.Run("sh", String.Format("-c \"cd / && mono {0} -i\"", host.FilePath("ChoServiceHost.exe")), null, out output));
+            Assert.Contains("OnCommitted", output);
 
             File.WriteAllText(config, shipped);
             host.Environment["PATH"] = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs")) + ":" + Environment.GetEnvironmentVariable("PATH");

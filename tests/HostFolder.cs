@@ -73,11 +73,13 @@ namespace Tests
 
         /// <summary>
         /// Ends the service that mono-service runs by the pid in its lock file. mono-service misses
-        /// a kill that comes right after OnStart, so the kill is sent again until the sample stops.
+        /// a kill that comes right after OnStart, so the kill waits a second and is sent again until
+        /// the sample stops.
         /// </summary>
         public void StopService(string lockFile)
         {
             string output;
+            Thread.Sleep(1000);
             WaitFor("ServiceLog.log", "SampleService stopped.", () => Run("kill", File.ReadAllText(FilePath(lockFile)).Trim(), null, out output));
         }
     }

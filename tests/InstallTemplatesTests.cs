@@ -37,7 +37,7 @@ namespace Tests
 
             Assert.Equal(0, exitCode);
             Assert.Equal("project", File.ReadAllText(host.FilePath("home/Visual Studio 2008/Templates/ProjectTemplates/CSharp/Elnora/" + _projectArchive)));
-            Assert.Equal("class", File.ReadAllText(host.FilePath("home/Visual Studio 2008/Templates/ItemTemplates/CSharp/Elnora/" + _projectArchive)));
+            Assert.Equal("class", File.ReadAllText(host.FilePath("home/Visual Studio 2008/Templates/ItemTemplates/CSharp/Elnora/" + _classArchive)));
             Assert.False(Directory.Exists(host.FilePath("home/Visual Studio 2005")));
             Assert.Empty(Directory.GetFiles(host.FilePath("source")));
         }

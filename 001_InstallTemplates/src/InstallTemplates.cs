@@ -15,6 +15,8 @@ namespace InstallTemplates
     /// </summary>
     public override void Install(System.Collections.IDictionary stateSaver)
     {
+      base.Install(stateSaver);
+
       // These stay null until a matching folder is found. The finally block deletes only what was
       // set, so a version that is not present never causes a delete.
       string srcFile = null;
@@ -43,7 +45,7 @@ namespace InstallTemplates
           System.IO.Directory.CreateDirectory(destDir);
 
           srcFile1 = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Class.zip");
-          var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Project.zip");
+          var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Class.zip");
           System.IO.File.Copy(srcFile1, destFile, true);
       }
       if (System.IO.Directory.Exists(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"Visual Studio 2005\Templates\ProjectTemplates")))
@@ -63,7 +65,7 @@ namespace InstallTemplates
           System.IO.Directory.CreateDirectory(destDir);
 
           srcFile1 = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Class.zip");
-          var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Project.zip");
+          var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Class.zip");
           System.IO.File.Copy(srcFile1, destFile, true);
         }
       }

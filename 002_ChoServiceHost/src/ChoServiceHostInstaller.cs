@@ -81,7 +81,10 @@ namespace ChoServiceHost
             {
                 case ServiceAccount.User:
                     _serviceProcessInstaller.Username = serviceObj.ServiceHostInstallerSettings.ServiceAccountInfo.UserName;
-                    _serviceProcessInstaller.Password = new ChoAESCryptography().Decrypt(serviceObj.ServiceHostInstallerSettings.ServiceAccountInfo.EncryptedPassword);
+                    using (ChoAESCryptography crypto = new ChoAESCryptography())
+                    {
+                        _serviceProcessInstaller.Password = crypto.Decrypt(serviceObj.ServiceHostInstallerSettings.ServiceAccountInfo.EncryptedPassword);
+                    }
                     break;
             }
             serviceInstaller.DisplayName = serviceObj.ServiceHostInstallerSettings.ServiceDisplayName;

@@ -137,7 +137,7 @@ namespace ChoServiceHost
                     {
                         _runMode = ServiceRunMode.Decrypt;
                         _text = args[++i];
-                        if (String.IsNullOrEmpty(_text) || _text[0] == '-' || _text[0] == '/')
+                        if (String.IsNullOrEmpty(_text) || _text[0] == '-')
                             return ShowUsage();
                     }
                     else if (args[i].ToLower() == "-?" || args[i].ToLower() == "/?")
@@ -202,7 +202,7 @@ namespace ChoServiceHost
         private static void UninstallService()
         {
             string output;
-            int exitCode = ExecuteProcess(_installUtilCommand, String.Format("/u {0}", Path.GetFileName(Assembly.GetExecutingAssembly().Location)), out output);
+            int exitCode = ExecuteProcess(_installUtilCommand, String.Format("/u \"{0}\"", Path.GetFileName(Assembly.GetExecutingAssembly().Location)), out output);
             if (!String.IsNullOrEmpty(output))
                 ChoApplication.WriteEntry(output);
             // The installutil exit code becomes the exit code of this process.
@@ -212,7 +212,7 @@ namespace ChoServiceHost
         private static void InstallService()
         {
             string output;
-            int exitCode = ExecuteProcess(_installUtilCommand, Path.GetFileName(Assembly.GetExecutingAssembly().Location), out output);
+            int exitCode = ExecuteProcess(_installUtilCommand, String.Format("\"{0}\"", Path.GetFileName(Assembly.GetExecutingAssembly().Location)), out output);
             if (!String.IsNullOrEmpty(output))
                 ChoApplication.WriteEntry(output);
 
@@ -232,8 +232,8 @@ namespace ChoServiceHost
         }
 
         /// <summary>
-        /// Runs a command without a window and returns its exit code. Standard output is traced
-        /// rather than handed back through the out parameter.
+        /// Runs a command without a window in this program's folder and returns its exit code.
+        /// Standard output is traced rather than handed back through the out parameter.
         /// </summary>
         private static int ExecuteProcess(string fileName, string args, out string output)
         {
@@ -246,6 +246,7 @@ namespace ChoServiceHost
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.Arguments = args;
                 process.StartInfo.FileName = fileName;
+                process.StartInfo.WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 process.StartInfo.RedirectStandardOutput = true;
                 process.Start();
                 // Output is read to the end before WaitForExit, so the child cannot stall on a
