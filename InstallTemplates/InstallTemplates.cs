@@ -19,8 +19,8 @@ namespace InstallTemplates
 
       // These stay null until a matching folder is found. The finally block deletes only what was
       // set, so a version that is not present never causes a delete.
-      string srcFile = null;
-      string srcFile1 = null;
+      string projectSrcFile = null;
+      string classSrcFile = null;
 
       try
       {
@@ -34,19 +34,19 @@ namespace InstallTemplates
           var destDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"Visual Studio 2008\Templates\ProjectTemplates\CSharp\Elnora\");
           System.IO.Directory.CreateDirectory(destDir);
 
-          srcFile = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Project.zip");
+          projectSrcFile = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Project.zip");
           var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Project.zip");
           // Overwrite is true, so an earlier copy is replaced rather than raising an error.
-          System.IO.File.Copy(srcFile, destFile, true);
+          System.IO.File.Copy(projectSrcFile, destFile, true);
         }
         if (System.IO.Directory.Exists(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"Visual Studio 2008\Templates\ItemTemplates")))
         {
           var destDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"Visual Studio 2008\Templates\ItemTemplates\CSharp\Elnora\");
           System.IO.Directory.CreateDirectory(destDir);
 
-          srcFile1 = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Class.zip");
+          classSrcFile = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Class.zip");
           var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Class.zip");
-          System.IO.File.Copy(srcFile1, destFile, true);
+          System.IO.File.Copy(classSrcFile, destFile, true);
       }
       if (System.IO.Directory.Exists(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"Visual Studio 2005\Templates\ProjectTemplates")))
       {
@@ -55,18 +55,18 @@ namespace InstallTemplates
 
           // This is the same source path as the 2008 block. It is still present because deletion
           // waits until every copy is done.
-          srcFile = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Project.zip");
+          projectSrcFile = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Project.zip");
           var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Project.zip");
-          System.IO.File.Copy(srcFile, destFile, true);
+          System.IO.File.Copy(projectSrcFile, destFile, true);
         }
         if (System.IO.Directory.Exists(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"Visual Studio 2005\Templates\ItemTemplates")))
         {
           var destDir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"Visual Studio 2005\Templates\ItemTemplates\CSharp\Elnora\");
           System.IO.Directory.CreateDirectory(destDir);
 
-          srcFile1 = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Class.zip");
+          classSrcFile = System.IO.Path.Combine(sourceDir, "Elnora's Service Host Application Class.zip");
           var destFile = System.IO.Path.Combine(destDir, "Elnora's Service Host Application Class.zip");
-          System.IO.File.Copy(srcFile1, destFile, true);
+          System.IO.File.Copy(classSrcFile, destFile, true);
         }
       }
       finally
@@ -75,10 +75,10 @@ namespace InstallTemplates
         // first delete fails, the catch also skips the second, and the install still succeeds.
         try
         {
-          if (!string.IsNullOrEmpty(srcFile))
-            System.IO.File.Delete(srcFile);
-          if (!string.IsNullOrEmpty(srcFile1))
-            System.IO.File.Delete(srcFile1);
+          if (!string.IsNullOrEmpty(projectSrcFile))
+            System.IO.File.Delete(projectSrcFile);
+          if (!string.IsNullOrEmpty(classSrcFile))
+            System.IO.File.Delete(classSrcFile);
         }
         catch { }
      }
